@@ -58,14 +58,15 @@ namespace Updater.CoreModule
         private void RegisterViews()
         {
             this.m_DependencyService.Register<IMainView, MainView>(true);
-            this.m_DependencyService.Register<IDebugWindow, DebugWindow>(false);
+            this.m_DependencyService.Register<IDebugWindow, DebugWindow>(true);
             this.m_DependencyService.Register<IDebugLogView, DebugLogView>(false);
         }
 
         private void RegisterDependencies()
         {
             this.m_DependencyService.Register<IMainPresenter, MainPresenter>(true);
-            this.m_DependencyService.Register<IDebugLogPresenter, DebugLogPresenter>(false);
+            this.m_DependencyService.Register<IDebugLogPresenter, DebugLogPresenter>(true);
+            this.m_DependencyService.Register<ILoggingService, VisualLog4NetService>(true);
             this.m_DependencyService.Register<INavigationController, NavigationController>(true);
             this.m_DependencyService.Register<ISerialPortWrapper, SerialPortWrapper>(true);
             this.m_DependencyService.Register<IFirmwareUpdateService, FirmwareUpdateService>(false);

@@ -4,6 +4,7 @@ namespace Updater.CoreModule
 
     using Updater.CoreModule.Presenters.DebugLog;
     using Updater.CoreModule.Presenters.Main;
+    using Updater.CoreModule.Windows;
     using Tabula.PresentationInfrastructure.Services;
     using Updater.Infrastructure.Services;
 
@@ -58,8 +59,12 @@ namespace Updater.CoreModule
             this.m_NavigationService.ChangeView(debugLogPresenter.View, "DEBUG_REGION");
         }
 
+        /// <summary>
+        /// Hides the one shared debug window that MainPresenter showed.
+        /// </summary>
         public void HideDebug()
-        { 
+        {
+            this.m_DependencyService.Resolve<IDebugWindow>().HideWindow();
         }
 
         #endregion

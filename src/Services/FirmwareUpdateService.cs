@@ -105,6 +105,7 @@ namespace Updater.CoreModule.Services
                 this.m_ExpectedBytes = Encoding.ASCII.GetBytes("A");
                 this.m_WriteBytes = Encoding.ASCII.GetBytes("A");
 
+                this.m_WasCharacterRead = false;
                 this.m_SerialPortWrapper.Write(this.m_WriteBytes);
 
                 // Polling every 20 ms allows about five checks in the 100 ms window.
@@ -155,8 +156,8 @@ namespace Updater.CoreModule.Services
 
             this.m_BackgroundWorker = new BackgroundWorker();
 
-            // Any mode other than VerifyingEachByte selects block upload.
-            if (updateMode == UpdateMode.VerifyingEachByte)
+            // Any mode other than VerifyEachByte selects block upload.
+            if (updateMode == UpdateMode.VerifyEachByte)
             {
                 this.m_BackgroundWorker.DoWork += this.OnUpdateVerifyingEachByte;
             }
