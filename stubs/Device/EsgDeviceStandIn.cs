@@ -19,7 +19,7 @@ namespace Updater.Stubs
     /// </summary>
     public class EsgDeviceStandIn : ISerialPortWrapper
     {
-        public const int QuietMilliseconds = 300;
+        public const int QuietMilliseconds = 1000;
 
         private readonly object m_Lock = new object();
         private readonly string m_PortName;
