@@ -73,26 +73,20 @@ namespace Updater.Tests
             Assert.Equal(this.m_Image, this.m_Device.Image);
         }
 
-        [Fact]
-        public void DeviceThatStopsEchoingFailsTheUpdate()
+        /// <summary>
+        /// Byte by byte, a silent device stops echoing; in blocks, it never answers PASS.
+        /// </summary>
+        [Theory]
+        [InlineData(UpdateMode.VerifyEachByte, "Update failed")]
+        [InlineData(UpdateMode.NoVerify, "Boot Update Failed because PASS was not received")]
+        public void SilentDeviceFailsTheUpdate(UpdateMode mode, string message)
         {
             this.m_Device.Silent = true;
 
-            var last = this.Update(UpdateMode.VerifyEachByte);
+            var last = this.Update(mode);
 
             Assert.True(last.HasError);
-            Assert.Equal("Update failed", last.Message);
-        }
-
-        [Fact]
-        public void UpdateWithoutPassFails()
-        {
-            this.m_Device.Silent = true;
-
-            var last = this.Update(UpdateMode.NoVerify);
-
-            Assert.True(last.HasError);
-            Assert.Equal("Boot Update Failed because PASS was not received", last.Message);
+            Assert.Equal(message, last.Message);
         }
     }
 }
