@@ -35,12 +35,15 @@ namespace Updater.Tests
             };
         }
 
-        private ProgressEventArgs Update(UpdateMode mode)
+        private ProgressEventArgs Update(UpdateMode mode, string port, params string[] names)
         {
             var imagePath = Path.GetTempFileName();
             File.WriteAllBytes(imagePath, this.m_Image);
 
-            this.m_Service.StartUpdating("COM7", imagePath, mode, "Boot");
+            foreach (var name in names)
+            {
+                this.m_Service.StartUpdating(port, imagePath, mode, name);
+            }
 
             Assert.True(this.m_Complete.Wait(TimeSpan.FromSeconds(30)));
             return this.m_Progress.Last();
@@ -61,7 +64,8 @@ namespace Updater.Tests
         [InlineData(UpdateMode.NoVerify)]
         public void UpdateSendsTheImageAndCompletesOnPass(UpdateMode mode)
         {
-            var last = this.Update(mode);
+            // The second start comes while the first runs, and is ignored.
+            var last = this.Update(mode, "COM7", "Boot", "ANT");
 
             Assert.False(last.HasError);
             Assert.Equal(100, last.PercentComplete);
@@ -74,16 +78,18 @@ namespace Updater.Tests
         }
 
         /// <summary>
-        /// Byte by byte, a silent device stops echoing; in blocks, it never answers PASS.
+        /// Byte by byte, a silent device stops echoing; in blocks, it never answers PASS. A port
+        /// that fails to open fails either mode.
         /// </summary>
         [Theory]
-        [InlineData(UpdateMode.VerifyEachByte, "Update failed")]
-        [InlineData(UpdateMode.NoVerify, "Boot Update Failed because PASS was not received")]
-        public void SilentDeviceFailsTheUpdate(UpdateMode mode, string message)
+        [InlineData(UpdateMode.VerifyEachByte, "COM7", "Update failed")]
+        [InlineData(UpdateMode.NoVerify, "COM7", "Boot Update Failed because PASS was not received")]
+        [InlineData(UpdateMode.NoVerify, "COM8", "Boot Update Failed")]
+        public void SilentOrMissingDeviceFailsTheUpdate(UpdateMode mode, string port, string message)
         {
             this.m_Device.Silent = true;
 
-            var last = this.Update(mode);
+            var last = this.Update(mode, port, "Boot");
 
             Assert.True(last.HasError);
             Assert.Equal(message, last.Message);

@@ -129,19 +129,22 @@ namespace Updater.CoreModule.Services
             catch
             {
                 Console.WriteLine("Exception when opening com port");
+                this.m_SerialPortWrapper.Close();
+                this.m_SerialPortWrapper.DataReceivedHandler -= this.SerialPortWrapper_DataReceivedHandler;
                 return false;
             }
         }
 
         /// <summary>
-        /// Only starts the worker and returns. Results arrive through ProgressEvent, which is
-        /// raised on the worker thread.
+        /// Only starts the worker and returns, unless one is already running. Results arrive
+        /// through ProgressEvent, which is raised on the worker thread.
         /// </summary>
         public void StartUpdating(string commPort, string firmwareFilePath, UpdateMode updateMode, string name)
         {
             if (this.IsUpdating)
             {
                 m_LoggingService.LogWarning(GetType(), "Already running");
+                return;
             }
             else
             {
@@ -166,6 +169,7 @@ namespace Updater.CoreModule.Services
                 this.m_BackgroundWorker.DoWork += this.OnUpdateWithNoVerify;
             }
 
+            this.m_BackgroundWorker.RunWorkerCompleted += this.OnUpdateCompleted;
             this.m_BackgroundWorker.RunWorkerAsync();
         }
 
@@ -179,6 +183,7 @@ namespace Updater.CoreModule.Services
             var fileBytes = new byte[sr.Length];
 
             var bytesRead = sr.Read(fileBytes, 0, (int)sr.Length);
+            sr.Close();
 
             var doneBytes = 0;
 
@@ -246,9 +251,10 @@ namespace Updater.CoreModule.Services
             var fileBytes = new byte[sr.Length];
 
             long bytesRead = sr.Read(fileBytes, 0, (int)sr.Length);
+            sr.Close();
 
             // This subscription stays in place after the port is reopened at 115200, so this
-            // handler is also what detects PASS in this mode.
+            // handler is also what detects PASS in this mode. WaitForPass removes it.
             this.m_SerialPortWrapper.DataReceivedHandler += this.SerialPortWrapper_DataReceivedHandler;
 
             m_LoggingService.LogInfo(GetType(), string.Format("Opening port with baud 9600"));
@@ -302,7 +308,12 @@ namespace Updater.CoreModule.Services
                     progressEventArgs.HasError = true;
                     progressEventArgs.Message = "Update failed";
                     progressEventArgs.PercentComplete = 0;
-                    this.ProgressEvent(this, progressEventArgs);
+                    if (this.ProgressEvent != null)
+                    {
+                        this.ProgressEvent(this, progressEventArgs);
+                    }
+
+                    this.m_SerialPortWrapper.DataReceivedHandler -= this.SerialPortWrapper_DataReceivedHandler;
                     this.m_BackgroundWorker.DoWork -= this.OnUpdateVerifyingEachByte;
                     m_LoggingService.LogInfo(GetType(), string.Format("Closing serial port"));
                     this.m_SerialPortWrapper.Close();
@@ -425,6 +436,7 @@ namespace Updater.CoreModule.Services
             this.IsUpdating = false;
             m_LoggingService.LogInfo(GetType(), string.Format("Closing serial port"));
             this.m_SerialPortWrapper.DataReceivedHandler -= this.SerialPortWrapper_PassReaderHandler;
+            this.m_SerialPortWrapper.DataReceivedHandler -= this.SerialPortWrapper_DataReceivedHandler;
 
             // Both DoWork handlers are removed because this method ends either mode.
             this.m_BackgroundWorker.DoWork -= this.OnUpdateVerifyingEachByte;
@@ -459,6 +471,34 @@ namespace Updater.CoreModule.Services
                     }
 
                 m_LoggingService.LogWarning(GetType(), string.Format("file upload falied"));
+            }
+        }
+
+        /// <summary>
+        /// An exception thrown by either DoWork handler, such as a port that fails to open, ends the
+        /// update as failed and releases the port.
+        /// </summary>
+        private void OnUpdateCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error == null)
+            {
+                return;
+            }
+
+            m_LoggingService.LogError(GetType(), string.Format("{0} file upload failed {1}", this.m_UpdateName, e.Error.Message));
+            this.m_SerialPortWrapper.DataReceivedHandler -= this.SerialPortWrapper_PassReaderHandler;
+            this.m_SerialPortWrapper.DataReceivedHandler -= this.SerialPortWrapper_DataReceivedHandler;
+            this.m_SerialPortWrapper.Close();
+            this.IsUpdating = false;
+
+            var errorArgs = new ProgressEventArgs();
+            errorArgs.IsComplete = true;
+            errorArgs.HasError = true;
+            errorArgs.Message = string.Format("{0} Update Failed", this.m_UpdateName);
+            errorArgs.PercentComplete = 0;
+            if (this.ProgressEvent != null)
+            {
+                this.ProgressEvent(this, errorArgs);
             }
         }
 

@@ -7,8 +7,8 @@ namespace Updater.CoreModule.Services
     using Updater.Infrastructure.Coverage;
 
     /// <summary>
-    /// Thin wrapper over System.IO.Ports.SerialPort that holds at most one port. Write, Read and
-    /// BytesToRead do nothing or return 0 while no port is open.
+    /// Thin wrapper over System.IO.Ports.SerialPort that holds at most one port. Write, Read,
+    /// BytesToRead and Close do nothing or return 0 while no port is open.
     /// </summary>
     [CoverageExclude]
     public class SerialPortWrapper : ISerialPortWrapper
@@ -58,7 +58,17 @@ namespace Updater.CoreModule.Services
             // Attached before Open, so the handler is already in place when the first data can
             // arrive.
             this.m_SerialPort.DataReceived += this.SerialPortDataReceived;
-            this.m_SerialPort.Open();
+            try
+            {
+                this.m_SerialPort.Open();
+            }
+            catch
+            {
+                // A port that failed to open is not kept, so a later Open tries again.
+                this.m_SerialPort.Dispose();
+                this.m_SerialPort = null;
+                throw;
+            }
         }
 
         public void Write(string message)
@@ -103,6 +113,11 @@ namespace Updater.CoreModule.Services
 
         public void Close()
         {
+            if (this.m_SerialPort == null)
+            {
+                return;
+            }
+
             this.m_SerialPort.DataReceived -= this.SerialPortDataReceived;
             this.m_SerialPort.Close();
             this.m_SerialPort.Dispose();

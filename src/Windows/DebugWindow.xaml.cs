@@ -68,8 +68,9 @@ namespace Updater.CoreModule.Windows
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Added on load, so pressing a mouse button anywhere on the window starts a drag move.
-            this.MouseDown += new MouseButtonEventHandler((d, f) => DragMove());
+            // Added on load, so pressing the left mouse button anywhere on the window starts a drag
+            // move. DragMove throws for any other button.
+            this.MouseDown += new MouseButtonEventHandler((d, f) => { if (f.ChangedButton == MouseButton.Left) DragMove(); });
         }
 
         #endregion
