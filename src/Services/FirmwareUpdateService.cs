@@ -178,12 +178,12 @@ namespace Updater.CoreModule.Services
             m_LoggingService.LogInfo(GetType(), string.Format("{0} file upload started", this.m_UpdateName));
 
 
-            var sr = new FileStream(this.m_FirmwareFile, FileMode.Open, FileAccess.Read);
+            var fileStream = new FileStream(this.m_FirmwareFile, FileMode.Open, FileAccess.Read);
 
-            var fileBytes = new byte[sr.Length];
+            var fileBytes = new byte[fileStream.Length];
 
-            var bytesRead = sr.Read(fileBytes, 0, (int)sr.Length);
-            sr.Close();
+            var bytesRead = fileStream.Read(fileBytes, 0, (int)fileStream.Length);
+            fileStream.Close();
 
             var doneBytes = 0;
 
@@ -246,12 +246,12 @@ namespace Updater.CoreModule.Services
             m_LoggingService.LogInfo(GetType(), string.Format("{0} file upload started", this.m_UpdateName));
 
 
-            var sr = new FileStream(this.m_FirmwareFile, FileMode.Open, FileAccess.Read);
+            var fileStream = new FileStream(this.m_FirmwareFile, FileMode.Open, FileAccess.Read);
 
-            var fileBytes = new byte[sr.Length];
+            var fileBytes = new byte[fileStream.Length];
 
-            long bytesRead = sr.Read(fileBytes, 0, (int)sr.Length);
-            sr.Close();
+            long bytesRead = fileStream.Read(fileBytes, 0, (int)fileStream.Length);
+            fileStream.Close();
 
             // This subscription stays in place after the port is reopened at 115200, so this
             // handler is also what detects PASS in this mode. WaitForPass removes it.

@@ -18,9 +18,9 @@ namespace Updater.CoreModule.Presenters.Main
     public class MainPresenter : PresenterBase<IMainView>, IMainPresenter
     {
         /// <summary>
-        /// File extension for the update bin file
+        /// File extension of the update package
         /// </summary>
-        private const string BIN_FILE = "esg";
+        private const string UPDATE_FILE_EXTENSION = "esg";
 
         /// <summary>
         /// Logging service
@@ -328,9 +328,9 @@ namespace Updater.CoreModule.Presenters.Main
             }
 
             // The suffix check is case-insensitive, so "update.ESG" is accepted.
-            if (!SelectedFilePath.ToUpperInvariant().EndsWith(BIN_FILE.ToUpperInvariant()))
+            if (!SelectedFilePath.ToUpperInvariant().EndsWith(UPDATE_FILE_EXTENSION.ToUpperInvariant()))
             {
-                m_Alert.PresentAlert(String.Format("{0} file required", BIN_FILE), String.Format("Please select an {0} file to continue", BIN_FILE));
+                m_Alert.PresentAlert(String.Format("{0} file required", UPDATE_FILE_EXTENSION), String.Format("Please select an {0} file to continue", UPDATE_FILE_EXTENSION));
                 return;
             }
 
@@ -383,8 +383,8 @@ namespace Updater.CoreModule.Presenters.Main
         /// </summary>
         private void OnSelectFile()
         {
-            var filter = String.Format("ESG Files (*.{0})|*.{0}|All Files (*.*)|*.*", BIN_FILE);
-            var selectedFile = m_Alert.SelectSingleFileWithExtension(String.Format(".{0}", BIN_FILE), filter);
+            var filter = String.Format("ESG Files (*.{0})|*.{0}|All Files (*.*)|*.*", UPDATE_FILE_EXTENSION);
+            var selectedFile = m_Alert.SelectSingleFileWithExtension(String.Format(".{0}", UPDATE_FILE_EXTENSION), filter);
             if (selectedFile == null)
             {
                 SelectedFilePath = "";
@@ -405,10 +405,10 @@ namespace Updater.CoreModule.Presenters.Main
             CanShowDebugWindow = false;
 
             // display the debug window
-            var debugw = m_DependencyService.Resolve<Windows.IDebugWindow>();
-            var nc = m_DependencyService.Resolve<INavigationController>();
-            nc.ShowDebugLog();
-            debugw.ShowWindow();
+            var debugWindow = m_DependencyService.Resolve<Windows.IDebugWindow>();
+            var navigationController = m_DependencyService.Resolve<INavigationController>();
+            navigationController.ShowDebugLog();
+            debugWindow.ShowWindow();
 
             RaisePropertyChanged("CanShowDebugWindow");
         }
