@@ -16,7 +16,7 @@ namespace Updater.CoreModule
             BinFilePath = null;
 
             if (filePath == null)
-                throw new System.ArgumentNullException("filePath");
+                throw new ArgumentNullException("filePath");
 
             if (!File.Exists(filePath))
                 throw new ArgumentException("file path points to a file that does not exist");
@@ -39,9 +39,7 @@ namespace Updater.CoreModule
             }
 
             // Only top-level files are examined; files inside archive subfolders are ignored.
-            var files = Directory.GetFiles(tempFolder);
-
-            foreach (var file in files)
+            foreach (var file in Directory.GetFiles(tempFolder))
             {
                 var filename = Path.GetFileName(file);
 

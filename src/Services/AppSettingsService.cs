@@ -20,7 +20,7 @@ namespace Updater.CoreModule.Services
 
             var serializer = new XmlSerializer(typeof(AppSettings));
             // The file is overwritten on every save.
-            var writer = new System.IO.StreamWriter(filePath);
+            var writer = new StreamWriter(filePath);
             serializer.Serialize(writer, settings);
             writer.Close();
         }
@@ -34,9 +34,7 @@ namespace Updater.CoreModule.Services
             {
                 using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
-                    var settings = (AppSettings)serializer.Deserialize(fs);
-                    fs.Close();
-                    return settings;
+                    return (AppSettings)serializer.Deserialize(fs);
                 }
             }
 

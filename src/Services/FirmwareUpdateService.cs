@@ -98,7 +98,7 @@ namespace Updater.CoreModule.Services
             {
                 m_LoggingService.LogInfo(GetType(), "Checking device connectivity");
                 this.m_SerialPortWrapper.DataReceivedHandler += this.SerialPortWrapper_DataReceivedHandler;
-                m_LoggingService.LogInfo(GetType(), string.Format("Opening port with baud 9600"));
+                m_LoggingService.LogInfo(GetType(), "Opening port with baud 9600");
                 this.m_SerialPortWrapper.Open(
                     commPort, 9600, Parity.None, 8, StopBits.One, this.m_MaxWaitForPass, this.m_MaxWaitForPass, true, true);
 
@@ -115,7 +115,7 @@ namespace Updater.CoreModule.Services
                     Thread.Sleep(20);
                 }
 
-                m_LoggingService.LogInfo(GetType(), string.Format("Closing serial port"));
+                m_LoggingService.LogInfo(GetType(), "Closing serial port");
                 // The port is closed here so an update can reopen it at its own baud rate; Open
                 // ignores calls while a port is open.
                 this.m_SerialPortWrapper.Close();
@@ -193,7 +193,7 @@ namespace Updater.CoreModule.Services
 
             this.m_SerialPortWrapper.DataReceivedHandler += this.SerialPortWrapper_PassReaderHandler;
 
-            m_LoggingService.LogInfo(GetType(), string.Format("Opening port with baud 115200"));
+            m_LoggingService.LogInfo(GetType(), "Opening port with baud 115200");
             this.m_SerialPortWrapper.Open(
                 this.m_ComPort, 115200, Parity.None, 8, StopBits.One, this.m_MaxWaitForPass, this.m_MaxWaitForPass, true, true);
 
@@ -228,11 +228,9 @@ namespace Updater.CoreModule.Services
 
                 Array.Copy(fileBytes, doneBytes, writtenBytes, 0, bytesToWrite);
 
-                var bytesString = this.hexFromBytes(writtenBytes);
-
                 m_LoggingService.LogDebug(GetType(),
                     string.Format(
-                        "Writting {0} bytes {1}", bytesToWrite, bytesString));
+                        "Writting {0} bytes {1}", bytesToWrite, this.hexFromBytes(writtenBytes)));
 
                 doneBytes += bytesToWrite;
             }
@@ -257,7 +255,7 @@ namespace Updater.CoreModule.Services
             // handler is also what detects PASS in this mode. WaitForPass removes it.
             this.m_SerialPortWrapper.DataReceivedHandler += this.SerialPortWrapper_DataReceivedHandler;
 
-            m_LoggingService.LogInfo(GetType(), string.Format("Opening port with baud 9600"));
+            m_LoggingService.LogInfo(GetType(), "Opening port with baud 9600");
             this.m_SerialPortWrapper.Open(
                 this.m_ComPort, 9600, Parity.None, 8, StopBits.One, this.m_MaxWaitForPass, this.m_MaxWaitForPass, true, true);
 
@@ -315,7 +313,7 @@ namespace Updater.CoreModule.Services
 
                     this.m_SerialPortWrapper.DataReceivedHandler -= this.SerialPortWrapper_DataReceivedHandler;
                     this.m_BackgroundWorker.DoWork -= this.OnUpdateVerifyingEachByte;
-                    m_LoggingService.LogInfo(GetType(), string.Format("Closing serial port"));
+                    m_LoggingService.LogInfo(GetType(), "Closing serial port");
                     this.m_SerialPortWrapper.Close();
                     this.IsUpdating = false;
                     return;
@@ -324,10 +322,10 @@ namespace Updater.CoreModule.Services
 
             // Close must come before reopening at 115200, because Open ignores a port that is
             // already open.
-            m_LoggingService.LogInfo(GetType(), string.Format("Closing serial port"));
+            m_LoggingService.LogInfo(GetType(), "Closing serial port");
             this.m_SerialPortWrapper.Close();
 
-            m_LoggingService.LogInfo(GetType(), string.Format("Opening port with baud 115200"));
+            m_LoggingService.LogInfo(GetType(), "Opening port with baud 115200");
             this.m_SerialPortWrapper.Open(
                 this.m_ComPort, 115200, Parity.None, 8, StopBits.One, this.m_MaxWaitForPass, this.m_MaxWaitForPass, true, true);
 
@@ -356,7 +354,7 @@ namespace Updater.CoreModule.Services
 
                 if (this.m_ReadBytes.EndsWith("PASS"))
                 {
-                        m_LoggingService.LogInfo(GetType(), string.Format("Got PASS"));
+                        m_LoggingService.LogInfo(GetType(), "Got PASS");
                     this.m_WasPassRecieved = true;
                 }
 
@@ -369,7 +367,7 @@ namespace Updater.CoreModule.Services
                     m_LoggingService.LogWarning(GetType(), string.Format("Got unknown bytes {0}", this.hexFromBytes(bytes)));
                 }
 
-                m_LoggingService.LogDebug(GetType(), string.Format("{0}", hexFromBytes(bytes)));
+                m_LoggingService.LogDebug(GetType(), this.hexFromBytes(bytes));
             }
             else
             {
@@ -393,11 +391,11 @@ namespace Updater.CoreModule.Services
 
                 this.m_ReadBytes += receivedString;
 
-                    m_LoggingService.LogDebug(GetType(), string.Format("{0}", hexFromBytes(bytes)));
+                    m_LoggingService.LogDebug(GetType(), this.hexFromBytes(bytes));
 
                 if (this.m_ReadBytes.EndsWith("PASS"))
                 {
-                    m_LoggingService.LogInfo(GetType(), string.Format("Got PASS"));
+                    m_LoggingService.LogInfo(GetType(), "Got PASS");
                     this.m_WasPassRecieved = true;
                     return;
                 }
@@ -419,14 +417,14 @@ namespace Updater.CoreModule.Services
             var progressEventArgs = new ProgressEventArgs();
             progressEventArgs.IsComplete = false;
             progressEventArgs.HasError = false;
-            progressEventArgs.Message = string.Format("Waiting for PASS message");
+            progressEventArgs.Message = "Waiting for PASS message";
             progressEventArgs.PercentComplete = 99;
             if (this.ProgressEvent != null)
             {
                 this.ProgressEvent(this, progressEventArgs);
             }
 
-            m_LoggingService.LogInfo(GetType(), string.Format("waiting for pass"));
+            m_LoggingService.LogInfo(GetType(), "waiting for pass");
             var timeout = DateTime.Now.AddMilliseconds(this.m_MaxWaitForPass);
             while (DateTime.Now < timeout && !this.m_WasPassRecieved)
             {
@@ -434,7 +432,7 @@ namespace Updater.CoreModule.Services
             }
 
             this.IsUpdating = false;
-            m_LoggingService.LogInfo(GetType(), string.Format("Closing serial port"));
+            m_LoggingService.LogInfo(GetType(), "Closing serial port");
             this.m_SerialPortWrapper.DataReceivedHandler -= this.SerialPortWrapper_PassReaderHandler;
             this.m_SerialPortWrapper.DataReceivedHandler -= this.SerialPortWrapper_DataReceivedHandler;
 
@@ -456,7 +454,7 @@ namespace Updater.CoreModule.Services
                         this.ProgressEvent(this, progressEventArgs);
                     }
 
-                m_LoggingService.LogInfo(GetType(), string.Format("file upload complete"));
+                m_LoggingService.LogInfo(GetType(), "file upload complete");
             }
             else
             {
@@ -470,7 +468,7 @@ namespace Updater.CoreModule.Services
                         this.ProgressEvent(this, errorArgs);
                     }
 
-                m_LoggingService.LogWarning(GetType(), string.Format("file upload falied"));
+                m_LoggingService.LogWarning(GetType(), "file upload falied");
             }
         }
 
@@ -508,9 +506,7 @@ namespace Updater.CoreModule.Services
         /// </summary>
         private string hexFromBytes(byte[] bytes)
         {
-            var result = BitConverter.ToString(bytes);
-            result = result.Replace("-", "");
-            return string.Format("0x{0}", result);
+            return string.Format("0x{0}", BitConverter.ToString(bytes).Replace("-", ""));
         }
 
         #endregion

@@ -70,7 +70,7 @@ namespace Updater.CoreModule.Windows
         {
             // Added on load, so pressing the left mouse button anywhere on the window starts a drag
             // move. DragMove throws for any other button.
-            this.MouseDown += new MouseButtonEventHandler((source, args) => { if (args.ChangedButton == MouseButton.Left) DragMove(); });
+            this.MouseDown += (source, args) => { if (args.ChangedButton == MouseButton.Left) DragMove(); };
         }
 
         #endregion

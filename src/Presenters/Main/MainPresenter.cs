@@ -427,7 +427,7 @@ namespace Updater.CoreModule.Presenters.Main
             // it gives 33. Example: the second stage at 50% gives 50/3 + 33*1 = 49.67, truncated
             // to 49, plus 1 is 50. The last stage at 100% gives 33.33 + 66 = 99.33, truncated to
             // 99, plus 1 is 100.
-            CurrentProgress = (int)(((double)e.PercentComplete / (double)m_TotalFileCount) + ((100 / m_TotalFileCount) * m_CompletedFileCount)) + 1;
+            CurrentProgress = (int)(((double)e.PercentComplete / m_TotalFileCount) + ((100 / m_TotalFileCount) * m_CompletedFileCount)) + 1;
 
             UpdateMessage = e.Message;
 
