@@ -11,7 +11,7 @@ namespace Updater.Tests
 
     public class UpdateFileTests
     {
-        internal static string ZipPackage(params string[] partNames)
+        private static string ZipPackage(params string[] partNames)
         {
             var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".esg");
             using (var zip = new ZipFile())
